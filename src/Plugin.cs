@@ -39,7 +39,7 @@ namespace VargheimCooking
             Content.AddTooltip(Tooltip);
             // Perk levels and texts are built from config when the plugin loads, so changed values
             // show after a restart.
-            Api.RegisterLadder(Prof, "VargheimCooking 1.0.0",
+            Api.RegisterLadder(Prof, "VargheimCooking " + Version,
                 "Modded dishes (CookingAdditions, RtDOcean) are cooked by cooks, by tier. Smoothbrain Cooking: up to x1.3 food stats at 100, extra portions and the happy buff.",
                 new Api.Perk(25, "Modded recipes I", "Meadows and Black Forest dishes from the cooking mods."),
                 new Api.Perk(30, "Extra portion", "Chance of an extra serving, rising to 25% at level 100 (Smoothbrain Cooking)."),
