@@ -89,12 +89,11 @@ namespace VargheimCooking
         }
         private static bool NearStation(Vector3 pos)
         {
-            List<CraftingStation> all = s_stations.Invoke();
+            List<CraftingStation> all = s_stations();
             if (all != null)
                 foreach (CraftingStation s in all)
                     if (s != null && Vector3.Distance(s.transform.position, pos) <= CampRange.Value) return true;
-            Collider[] cols = Physics.OverlapSphere(pos, CampRange.Value);
-            foreach (Collider c in cols)
+            foreach (Collider c in Physics.OverlapSphere(pos, CampRange.Value))
                 if (c != null && c.GetComponentInParent<CookingStation>() != null) return true;
             return false;
         }
